@@ -69,6 +69,7 @@ namespace AlgeTimyUsb.Timy2ExTime
 
             GetPrivateProfileString("Timy2ExTime", "Logging", "0", returnString, (uint)returnString.Capacity, asetuksiaTiedosto);
             Logging = Int32.Parse(returnString.ToString());
+            Loki.Checked = Logging == 1;
 
             // Each character of ChannelMap is the target channel for the device channel at that
             // index. The default "0123456789" keeps channels unchanged. A shorter map narrows the
