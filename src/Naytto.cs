@@ -335,7 +335,7 @@ namespace AlgeTimyUsb.Timy2ExTime
                     using (TextWriter tw = new StreamWriter(fs))
                     {
                         // Items are written top-down, so the file is newest-first. hae_loki
-                        // therefore reverses the order when it reads the file back.
+                        // reads it back in the same order.
                         foreach (string item in Lista.Items)
                         {
                             Line = item.ToString();
@@ -445,7 +445,7 @@ namespace AlgeTimyUsb.Timy2ExTime
                         {
                             break;
                         }
-                        Lista.Items.Insert(0, storageString);
+                        Lista.Items.Insert(rows, storageString);
                         ++rows;
                     }
                 }
