@@ -33,7 +33,6 @@ namespace Alge
         readonly Control owner;
         readonly Device device = new Device { Id = 1 };
         Thread reader;
-        System.Threading.Timer heartbeat;
         volatile bool started;
 
         public event EventHandler<DeviceChangedEventArgs> DeviceConnected;
@@ -67,8 +66,7 @@ namespace Alge
 
         public void Send(string command)
         {
-            Console.Out.WriteLine(command.TrimEnd('\r'));
-            Console.Out.Flush();
+            Console.WriteLine(command.TrimEnd('\r'));
         }
 
         void Read()
@@ -76,7 +74,7 @@ namespace Alge
             PnPDeviceAttached?.Invoke(this, EventArgs.Empty);
             ConnectedDevicesCount = 1;
             DeviceConnected?.Invoke(this, new DeviceChangedEventArgs { Device = device });
-            heartbeat = new System.Threading.Timer(Beat, null, 1000, 1000);
+            var heartbeat = new System.Threading.Timer(Beat, null, 1000, 1000);
 
             TextReader input = Console.In;
             string line;

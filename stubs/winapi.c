@@ -27,17 +27,20 @@ static char *narrow(const wchar16 *s, int path)
     return out;
 }
 
+/* The file's text, ending in a line break unless empty; "" when there is no file. */
 static char *read_file(const char *name)
 {
     FILE *f = fopen(name, "rb");
-    if (!f) return NULL;
-    fseek(f, 0, SEEK_END);
-    long n = ftell(f);
-    rewind(f);
-    char *text = malloc(n + 1);
-    n = (long)fread(text, 1, n, f);
-    text[n] = 0;
-    fclose(f);
+    long n = 0;
+    if (f) {
+        fseek(f, 0, SEEK_END);
+        n = ftell(f);
+        rewind(f);
+    }
+    char *text = malloc(n + 3);
+    n = f ? (long)fread(text, 1, n, f) : 0;
+    if (f) fclose(f);
+    strcpy(text + n, n && text[n - 1] != '\n' ? "\r\n" : "");
     return text;
 }
 
@@ -92,12 +95,12 @@ static int find(const char *text, const char *section, const char *key,
 unsigned int GetPrivateProfileString(const wchar16 *section, const wchar16 *key, const wchar16 *deflt,
                                      wchar16 *buffer, unsigned int size, const wchar16 *file)
 {
+    if (size == 0) return 0;
     char *s = narrow(section, 0), *k = narrow(key, 0), *name = narrow(file, 1);
     char *text = read_file(name);
     const char *value, *value_end, *insert;
     unsigned int n = 0;
-    if (size == 0) return 0;
-    if (text && find(text, s, k, &value, &value_end, &insert)) {
+    if (find(text, s, k, &value, &value_end, &insert)) {
         /* UTF-8 to UTF-16 (BMP). */
         for (const unsigned char *p = (const unsigned char *)value; p < (const unsigned char *)value_end && n + 1 < size; n++) {
             if (*p < 0x80) buffer[n] = *p++;
@@ -117,17 +120,9 @@ int WritePrivateProfileString(const wchar16 *section, const wchar16 *key, const 
     char *s = narrow(section, 0), *k = narrow(key, 0), *v = narrow(value, 0), *name = narrow(file, 1);
     char *text = read_file(name);
     const char *old, *old_end, *insert;
-    if (!text) text = calloc(1, 1);
-    FILE *f;
     int found = find(text, s, k, &old, &old_end, &insert);
-    if (!found && insert && insert > text && insert[-1] != '\n') {
-        /* The section's last line ends the file without a line break. */
-        size_t n = strlen(text);
-        text = realloc(text, n + 3);
-        strcpy(text + n, "\r\n");
-        found = find(text, s, k, &old, &old_end, &insert);
-    }
-    if ((f = fopen(name, "wb")) == NULL) return 0;
+    FILE *f = fopen(name, "wb");
+    if (!f) return 0;
     if (found) {
         fwrite(text, 1, old - text, f);
         fputs(v, f);
@@ -137,9 +132,8 @@ int WritePrivateProfileString(const wchar16 *section, const wchar16 *key, const 
         fprintf(f, "%s=%s\r\n", k, v);
         fputs(insert, f);
     } else {
-        size_t n = strlen(text);
         fputs(text, f);
-        fprintf(f, "%s[%s]\r\n%s=%s\r\n", n && text[n - 1] != '\n' ? "\r\n" : "", s, k, v);
+        fprintf(f, "[%s]\r\n%s=%s\r\n", s, k, v);
     }
     fclose(f);
     free(s); free(k); free(v); free(name); free(text);

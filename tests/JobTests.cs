@@ -86,6 +86,11 @@ namespace AlgeTimyUsb.Timy2ExTime.Tests
             File.AppendAllText("Timy2ExTime.log", "");
             if (exTime && exTimes.Count == 0)
                 StartExTime(1);
+            ShowForm();
+        }
+
+        void ShowForm()
+        {
             Console.SetIn(feed = new Feed());
             form = new Naytto();
             form.Show();
@@ -312,10 +317,7 @@ namespace AlgeTimyUsb.Timy2ExTime.Tests
             form.Close();
             Assert.Contains("Logging=1", File.ReadAllLines("extime.ini"));
 
-            Console.SetIn(feed = new Feed());
-            form = new Naytto();
-            form.Show();
-            Until(() => Items.Contains("Device 1 / 1 connected"));
+            ShowForm();
             Assert.True(Get<CheckBox>("Loki").Checked);
             Get<CheckBox>("Loki").Checked = false;
             form.Close();
