@@ -386,7 +386,7 @@ namespace AlgeTimyUsb.Timy2ExTime
             long value2 = 0;
             long value3 = 0;
 
-            if (buff[5] == ' ')
+            if (buff.Length >= 22 && buff[5] == ' ')
             {
                 if (buff[12] == ':')
                 {

@@ -202,10 +202,11 @@ namespace AlgeTimyUsb.Timy2ExTime.Tests
                  "00013-C1  12:34:56,78  00",   // no space at 5: time 0
                  "00013 C1  12.34:56,78  00",   // no ':' at 12: time 0
                  "00013 C1  12:34:5",           // under 20 characters: not posted
+                 "00013 C1  12:34:56,78",       // under 22 characters: time 0
                  "00013 C7  12:34:56,78x 00");  // channel 7 is outside the map: warned, posted as '7'
 
             Assert.True(warned);
-            Assert.Equal(new[] { "0x00340000 lParam=45296785", "0x00340000 lParam=0", "0x00340000 lParam=0", "0x00370000 lParam=45296780" },
+            Assert.Equal(new[] { "0x00340000 lParam=45296785", "0x00340000 lParam=0", "0x00340000 lParam=0", "0x00340000 lParam=0", "0x00370000 lParam=45296780" },
                 Posted().Skip(1).Select(line => line.Substring(line.IndexOf("0x", line.IndexOf("wParam")))));
         }
 
