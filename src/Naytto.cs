@@ -224,16 +224,16 @@ namespace AlgeTimyUsb.Timy2ExTime
             if (e.Index < 0)
                 return;
 
-            Brush myBrushBg = new SolidBrush(Color.White);
+            Brush myBrushBg = Brushes.White;
             string rivi = Lista.Items[e.Index].ToString();
 
             if ((e.State & DrawItemState.Selected) == DrawItemState.Selected)
             {
-                myBrushBg = new SolidBrush(Color.LightBlue);
+                myBrushBg = Brushes.LightBlue;
             }
             else if (onko_lahto(rivi))
             {
-                myBrushBg = new SolidBrush(Color.LightGreen);
+                myBrushBg = Brushes.LightGreen;
             }
 
             using (Brush myBrushFg = new SolidBrush(Color.Black))
