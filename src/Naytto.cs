@@ -535,8 +535,9 @@ namespace AlgeTimyUsb.Timy2ExTime
 
         private void LahetaKaikki(object sender, EventArgs e)
         {
-            // Resending walks the list top-down, so the newest line is sent first.
-            foreach (string ListaItem in Lista.Items)
+            // Resending walks a copy of the list top-down, so the newest line is sent first and a
+            // line that arrives while a warning box is open does not break the walk.
+            foreach (string ListaItem in Lista.Items.Cast<string>().ToArray())
             {
                 Laheta_rivi(ListaItem.ToString());
             }

@@ -299,6 +299,15 @@ namespace AlgeTimyUsb.Timy2ExTime.Tests
             Menu("poistaValittuToolStripMenuItem");
             Assert.Equal(new[] { Line1 }, Items);
 
+            // A line that arrives while a resend's warning box is open is listed, and the resend goes on.
+            Lista.Items.Insert(0, "00015 CX  12:34:59,00  00");
+            Answer(box => { feed.Line(StartLine); Until(() => Items.Length == 3); box.Close(); });
+            Menu("lähetäKaikkiUudelleenToolStripMenuItem");
+            Assert.Equal(new[] { "lParam=45296785", "lParam=45299000", "lParam=45297120" },
+                Posted().Skip(6).Select(line => line.Substring(line.IndexOf("lParam"))));
+            Lista.Items.RemoveAt(0);
+            Lista.Items.RemoveAt(0);
+
             var output = new StringWriter();
             Console.SetOut(output);
             Menu("asetaTimynAikaToolStripMenuItem");
