@@ -40,7 +40,7 @@ namespace AlgeTimyUsb.Timy2ExTime
             this.poistaValittuToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
             this.asetaTimynAikaToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
             this.DisconnectExTime = new System.Windows.Forms.Button();
-            this.textBox1 = new System.Windows.Forms.TextBox();
+            this.txtIpAddress = new System.Windows.Forms.TextBox();
             this.chkHeartbeat = new System.Windows.Forms.CheckBox();
             this.btnStop = new System.Windows.Forms.Button();
             this.btnStart = new System.Windows.Forms.Button();
@@ -141,12 +141,12 @@ namespace AlgeTimyUsb.Timy2ExTime
             this.DisconnectExTime.Text = "Disconnect";
             this.DisconnectExTime.Click += new System.EventHandler(this.DisConnect2ExTime);
             // 
-            // textBox1
+            // txtIpAddress
             // 
-            this.textBox1.Location = new System.Drawing.Point(6, 294);
-            this.textBox1.Name = "textBox1";
-            this.textBox1.Size = new System.Drawing.Size(97, 20);
-            this.textBox1.TabIndex = 11;
+            this.txtIpAddress.Location = new System.Drawing.Point(6, 294);
+            this.txtIpAddress.Name = "txtIpAddress";
+            this.txtIpAddress.Size = new System.Drawing.Size(97, 20);
+            this.txtIpAddress.TabIndex = 11;
             // 
             // chkHeartbeat
             // 
@@ -167,7 +167,7 @@ namespace AlgeTimyUsb.Timy2ExTime
             this.btnStop.TabIndex = 4;
             this.btnStop.Text = "Stop";
             this.btnStop.UseVisualStyleBackColor = true;
-            this.btnStop.Click += new System.EventHandler(this.button3_Click);
+            this.btnStop.Click += new System.EventHandler(this.btnStop_Click);
             // 
             // btnStart
             // 
@@ -178,7 +178,7 @@ namespace AlgeTimyUsb.Timy2ExTime
             this.btnStart.TabIndex = 3;
             this.btnStart.Text = "Start";
             this.btnStart.UseVisualStyleBackColor = true;
-            this.btnStart.Click += new System.EventHandler(this.button2_Click);
+            this.btnStart.Click += new System.EventHandler(this.btnStart_Click);
             // 
             // groupBox1
             // 
@@ -187,7 +187,7 @@ namespace AlgeTimyUsb.Timy2ExTime
             this.groupBox1.Controls.Add(this.Lista);
             this.groupBox1.Controls.Add(this.btnStart);
             this.groupBox1.Controls.Add(this.btnStop);
-            this.groupBox1.Controls.Add(this.textBox1);
+            this.groupBox1.Controls.Add(this.txtIpAddress);
             this.groupBox1.Controls.Add(this.chkHeartbeat);
             this.groupBox1.Location = new System.Drawing.Point(11, 44);
             this.groupBox1.Name = "groupBox1";
@@ -245,7 +245,7 @@ namespace AlgeTimyUsb.Timy2ExTime
         private System.Windows.Forms.Button ExTimeyhteys;
         private System.Windows.Forms.ListBox Lista;
         private System.Windows.Forms.Button DisconnectExTime;
-        private System.Windows.Forms.TextBox textBox1;
+        private System.Windows.Forms.TextBox txtIpAddress;
         private System.Windows.Forms.ContextMenuStrip menu;
         private System.Windows.Forms.ToolStripMenuItem tyhjaaListaToolStripMenuItem;
         private System.Windows.Forms.ToolStripMenuItem kirjoitaLokiinToolStripMenuItem;

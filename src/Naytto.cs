@@ -203,7 +203,7 @@ namespace AlgeTimyUsb.Timy2ExTime
         }
 
         // Käynnistä signaalinkeruu
-        private void button2_Click(object sender, EventArgs e)
+        private void btnStart_Click(object sender, EventArgs e)
         {
             timyUsb.Start();
             btnStart.Enabled = false;
@@ -211,7 +211,7 @@ namespace AlgeTimyUsb.Timy2ExTime
         }
 
         // Pysäytä data laskenta
-        private void button3_Click(object sender, EventArgs e)
+        private void btnStop_Click(object sender, EventArgs e)
         {
             timyUsb.Stop();
             btnStart.Enabled = true;
@@ -277,12 +277,12 @@ namespace AlgeTimyUsb.Timy2ExTime
         }
         private void Connect2ExTime(object sender, EventArgs e)
         {
-            // The first IPv4 address of this host is shown in textBox1.
+            // The first IPv4 address of this host is shown in txtIpAddress.
             foreach (IPAddress ipAddress in Dns.GetHostAddresses(Dns.GetHostName()))
             {
                 if (ipAddress.AddressFamily.ToString() == ProtocolFamily.InterNetwork.ToString())
                 {
-                    textBox1.Text = ipAddress.ToString();
+                    txtIpAddress.Text = ipAddress.ToString();
                     break;
                 }
             }

@@ -140,7 +140,7 @@ namespace AlgeTimyUsb.Timy2ExTime.Tests
         {
             Open(exTime: false);
             Assert.Equal("Ei löytynyt. Käynnistää ExTime ja hae yhteys", Items.Last());
-            Assert.Matches(@"^\d+\.\d+\.\d+\.\d+$", Get<TextBox>("textBox1").Text);
+            Assert.Matches(@"^\d+\.\d+\.\d+\.\d+$", Get<TextBox>("txtIpAddress").Text);
 
             StartExTime(2);
             Click("ExTimeyhteys");
