@@ -75,8 +75,7 @@ namespace AlgeTimyUsb.Timy2ExTime
             // index. The default "0123456789" keeps channels unchanged. A shorter map narrows the
             // accepted channel range.
             GetPrivateProfileString("Timy2ExTime", "ChannelMap", "0123456789", returnString, (uint)returnString.Capacity, asetuksiaTiedosto);
-            string tmp = returnString.ToString();
-            Kanavat = tmp.ToCharArray();
+            Kanavat = returnString.ToString().ToCharArray();
 
             // The connection attempt runs after the channel map is loaded, because a successful
             // connect calls hae_loki. The form events must also be wired before this point.
@@ -180,10 +179,7 @@ namespace AlgeTimyUsb.Timy2ExTime
 
 
 
-            string tmpfile;
-
-
-            tmpfile = Directory.GetCurrentDirectory() + "\\extime.ini";
+            string tmpfile = Directory.GetCurrentDirectory() + "\\extime.ini";
             // Only the Logging key is written back. Position and ChannelMap are only read from the
             // ini.
             if (Loki.Checked)
@@ -262,16 +258,14 @@ namespace AlgeTimyUsb.Timy2ExTime
                 // midnight, at most 86399999, which fits in int.
                 aika = (int)((nyt.ToBinary() - tanaan.ToBinary()) / 10000);
 
-                System.UInt32 timy_aika = (uint)aika;
-
                 // Channel '0' goes in the high word of wParam, so the results program sees a
                 // start-channel time at the current PC clock. If ExTime_ohjelma is null the call
                 // throws, and the exception is shown in a message box.
-                PostMessage(ExTime_ohjelma.MainWindowHandle, WM_TIMY_TIME, ((byte)'0') << 16, timy_aika);
+                PostMessage(ExTime_ohjelma.MainWindowHandle, WM_TIMY_TIME, '0' << 16, (uint)aika);
             }
             catch (Exception ex)
             {
-                System.Windows.Forms.MessageBox.Show(ex.Message, "Exception:");
+                MessageBox.Show(ex.Message, "Exception:");
             }
 
         }
@@ -280,7 +274,7 @@ namespace AlgeTimyUsb.Timy2ExTime
             // The first IPv4 address of this host is shown in txtIpAddress.
             foreach (IPAddress ipAddress in Dns.GetHostAddresses(Dns.GetHostName()))
             {
-                if (ipAddress.AddressFamily.ToString() == ProtocolFamily.InterNetwork.ToString())
+                if (ipAddress.AddressFamily == AddressFamily.InterNetwork)
                 {
                     txtIpAddress.Text = ipAddress.ToString();
                     break;
@@ -315,10 +309,8 @@ namespace AlgeTimyUsb.Timy2ExTime
             }
         }
 
-        // vie_lokiin() on seuraava
         public int vie_lokiin()
         {
-            string tmp = string.Empty;
             using (SaveFileDialog saveFileDialog1 = new SaveFileDialog())
             {
 
@@ -329,7 +321,6 @@ namespace AlgeTimyUsb.Timy2ExTime
                 if (saveFileDialog1.ShowDialog() == DialogResult.OK)
                 {
                     int rows = 0;
-                    string Line;
 
                     using (FileStream fs = File.Create(saveFileDialog1.FileName))
                     using (TextWriter tw = new StreamWriter(fs))
@@ -338,8 +329,7 @@ namespace AlgeTimyUsb.Timy2ExTime
                         // reads it back in the same order.
                         foreach (string item in Lista.Items)
                         {
-                            Line = item.ToString();
-                            tw.WriteLine(Line);
+                            tw.WriteLine(item);
                             ++rows;
                         }
                     }
@@ -392,22 +382,18 @@ namespace AlgeTimyUsb.Timy2ExTime
                 {
 
                     // Tunnit
-                    value = 0;
                     value = (((buff[10] - '0') * 10) + (buff[11] - '0'));
                     value = value * 60;
 
                     // Minuutit
-                    value2 = 0;
                     value2 = (((buff[13] - '0') * 10) + (buff[14] - '0'));
                     value2 = (value + value2) * 60;
 
                     // Sekunnit
-                    value3 = 0;
                     value3 = (((buff[16] - '0') * 10) + (buff[17] - '0'));
                     value3 = (value2 + value3) * 1000;
 
                     // Sadasosakset
-                    value = 0;
                     value = ((buff[19] - '0') * 10) + (buff[20] - '0');
                     value = value * 10;
 
@@ -430,13 +416,11 @@ namespace AlgeTimyUsb.Timy2ExTime
         public int hae_loki()
         {
             int rows = 0;
-            string tmp = string.Empty;
-            tmp = Directory.GetCurrentDirectory() + "\\Timy2ExTime.log";
+            string tmp = Directory.GetCurrentDirectory() + "\\Timy2ExTime.log";
             if (File.Exists(tmp))
             {
                 using (StreamReader sr = new StreamReader(tmp))
                 {
-                    rows = 0;
                     // Jos ASCII koodaukseen on tullut muita kontrollimerkkejä, niin ne kannattaa poistaa ennen tätä
                     while (true)
                     {
@@ -463,10 +447,9 @@ namespace AlgeTimyUsb.Timy2ExTime
         /// </summary>
         private bool onko_lahto(string rivi)
         {
-            char[] buff = rivi.ToCharArray();
             if (rivi.Length >= 20)
             {
-                if (buff[Position] == '0')
+                if (rivi[Position] == '0')
                     return true;
             }
             return false;
@@ -539,7 +522,7 @@ namespace AlgeTimyUsb.Timy2ExTime
             // line that arrives while a warning box is open does not break the walk.
             foreach (string ListaItem in Lista.Items.Cast<string>().ToArray())
             {
-                Laheta_rivi(ListaItem.ToString());
+                Laheta_rivi(ListaItem);
             }
         }
 
