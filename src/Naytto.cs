@@ -179,16 +179,16 @@ namespace AlgeTimyUsb.Timy2ExTime
 
 
 
-            string tmpfile = Directory.GetCurrentDirectory() + "\\extime.ini";
+            string asetuksiaTiedosto = Directory.GetCurrentDirectory() + "\\extime.ini";
             // Only the Logging key is written back. Position and ChannelMap are only read from the
             // ini.
             if (Loki.Checked)
             {
-                WritePrivateProfileString("Timy2ExTime", "Logging", "1", tmpfile);
+                WritePrivateProfileString("Timy2ExTime", "Logging", "1", asetuksiaTiedosto);
             }
             else
             {
-                WritePrivateProfileString("Timy2ExTime", "Logging", "0", tmpfile);
+                WritePrivateProfileString("Timy2ExTime", "Logging", "0", asetuksiaTiedosto);
             }
         }
 
@@ -400,10 +400,10 @@ namespace AlgeTimyUsb.Timy2ExTime
 
                     // The digit after the hundredths adds whole milliseconds. A '0' or any
                     // non-digit adds nothing, so 78 followed by 5 gives 785.
-                    int sadasosa_kerroin = buff[21] - '0';
-                    if (sadasosa_kerroin > 0 && sadasosa_kerroin < 10)
+                    int tuhannesosa = buff[21] - '0';
+                    if (tuhannesosa > 0 && tuhannesosa < 10)
                     {
-                        value += sadasosa_kerroin;
+                        value += tuhannesosa;
                     }
 
                     return value3 + value;
@@ -416,10 +416,10 @@ namespace AlgeTimyUsb.Timy2ExTime
         public int hae_loki()
         {
             int rows = 0;
-            string tmp = Directory.GetCurrentDirectory() + "\\Timy2ExTime.log";
-            if (File.Exists(tmp))
+            string lokiTiedosto = Directory.GetCurrentDirectory() + "\\Timy2ExTime.log";
+            if (File.Exists(lokiTiedosto))
             {
-                using (StreamReader sr = new StreamReader(tmp))
+                using (StreamReader sr = new StreamReader(lokiTiedosto))
                 {
                     // Jos ASCII koodaukseen on tullut muita kontrollimerkkejä, niin ne kannattaa poistaa ennen tätä
                     while (true)
@@ -436,7 +436,7 @@ namespace AlgeTimyUsb.Timy2ExTime
             }
             else
             {
-                MessageBox.Show("Tiedostoa " + tmp + " ei löytynyt.");
+                MessageBox.Show("Tiedostoa " + lokiTiedosto + " ei löytynyt.");
             }
             return rows;
         }
